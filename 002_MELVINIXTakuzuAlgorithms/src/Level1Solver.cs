@@ -563,4 +563,33 @@ namespace MELVINIX.Takuzu.Algorithms
 			#endregion
 		}
 	}
+
+	public partial class Level1Solver
+	{
+		private partial class Context
+		{
+			#region Methods
+
+			/// <summary>
+			/// A grid is solved through its rows and columns; a single line alone, with no Grid.
+			/// </summary>
+			public void Solve(ICellCollection cellCollection)
+			{
+				Grid = cellCollection as IGrid;
+
+				if (Grid != null)
+				{
+					SolveGrid();
+				}
+
+				else
+				{
+					Line = cellCollection as ILine;
+					SolveLine();
+				}
+			}
+
+			#endregion
+		}
+	}
 }

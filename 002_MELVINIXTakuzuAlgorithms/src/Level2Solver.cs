@@ -1,3 +1,4 @@
+using System;
 using MELVINIX.Takuzu.Model;
 using MELVINIX.Takuzu.Model.Validators;
 
@@ -108,5 +109,45 @@ namespace MELVINIX.Takuzu.Algorithms
 
 			line[cellIndex].Digit = digit;
 		}
+	}
+
+	public partial class Level2Solver
+	{
+		#region Solver
+
+		public override void Solve(ICellCollection cellCollection)
+		{
+			if (cellCollection == null)
+			{
+				throw new ArgumentNullException("cellCollection");
+			}
+
+			if (cellCollection.IsFull)
+			{
+				return;
+			}
+
+			if (cellCollection is IGrid)
+			{
+				IGrid grid = cellCollection as IGrid;
+
+				foreach (ILine row in grid.Rows)
+				{
+					SolveWithCombinations(row);
+				}
+
+				foreach (ILine column in grid.Columns)
+				{
+					SolveWithCombinations(column);
+				}
+			}
+
+			else if (cellCollection is ILine)
+			{
+				SolveWithCombinations(cellCollection as ILine);
+			}
+		}
+
+		#endregion
 	}
 }

@@ -132,8 +132,11 @@ namespace MELVINIX.Takuzu.Model
 
 		public object Clone()
 		{
-			// Shallow copy: the clone keeps the same DigitChanged subscribers as the original.
-			return this.MemberwiseClone();
+			// The clone starts with no DigitChanged subscribers, so its changes reach only the
+			// collections that hold it.
+			var clone = (Cell)this.MemberwiseClone();
+			clone.DigitChanged = null;
+			return clone;
 		}
 
 		public override string ToString()
