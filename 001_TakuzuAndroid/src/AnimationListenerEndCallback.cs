@@ -1,7 +1,6 @@
 using Android.Runtime;
 using Android.Views.Animations;
 using Java.Lang;
-using Java.Util.Logging;
 using System;
 
 namespace Takuzu.Android

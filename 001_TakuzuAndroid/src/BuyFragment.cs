@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using System;
 using System.Linq;
-using Android.Net;
 using Android.Content;
 using Android.Content.PM;
 using Xamarin.InAppBilling;

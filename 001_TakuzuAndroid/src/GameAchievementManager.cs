@@ -40,7 +40,7 @@ namespace Takuzu.Android
         {
             switch (level)
             {
-                case Level.Easy:
+                case Level.One:
                     GamesClass.Achievements.Unlock(this.mGoogleApiClient, this.mContext.Resources.GetString(Resource.String.achievement_easy_mode));
                     if (timeSec < TIMELVL1)
                     {
@@ -49,7 +49,7 @@ namespace Takuzu.Android
 
                     break;
 
-                case Level.Medium:
+                case Level.Two:
                     GamesClass.Achievements.Unlock(this.mGoogleApiClient, this.mContext.Resources.GetString(Resource.String.achievement_medium_mode));
                     if (timeSec < TIMELVL2)
                     {
@@ -58,7 +58,7 @@ namespace Takuzu.Android
 
                     break;
 
-                case Level.Hard:
+                case Level.Three:
                     GamesClass.Achievements.Unlock(this.mGoogleApiClient, this.mContext.Resources.GetString(Resource.String.achievement_hard_mode));
                     if (timeSec < TIMELVL3)
                     {
@@ -88,7 +88,7 @@ namespace Takuzu.Android
             string scoreTopId;
             switch (level)
             {
-                case Level.Easy:
+                case Level.One:
                     if (size == 12)
                     {
                         scoreTopId = this.mContext.Resources.GetString(Resource.String.score_easy_12);
@@ -101,7 +101,7 @@ namespace Takuzu.Android
                     GamesClass.Leaderboards.SubmitScoreImmediate(this.mGoogleApiClient, scoreTopId, sec*1000);
                     break;
 
-                case Level.Medium:
+                case Level.Two:
                     if (size == 12)
                     {
                         scoreTopId = this.mContext.Resources.GetString(Resource.String.score_medium_12);
@@ -114,7 +114,7 @@ namespace Takuzu.Android
                     GamesClass.Leaderboards.SubmitScoreImmediate(this.mGoogleApiClient, scoreTopId, sec*1000);
                     break;
 
-                case Level.Hard:
+                case Level.Three:
                     if (size == 12)
                     {
                         scoreTopId = this.mContext.Resources.GetString(Resource.String.score_hard_12);
@@ -135,7 +135,7 @@ namespace Takuzu.Android
 
             switch (level)
             {
-                case Level.Easy:
+                case Level.One:
                     if (size == 12)
                     {
                         scoreTopId = this.mContext.Resources.GetString(Resource.String.score_easy_12);
@@ -145,7 +145,7 @@ namespace Takuzu.Android
                         scoreTopId = this.mContext.Resources.GetString(Resource.String.score_easy_16);
                     }
                     break;
-                case Level.Medium:
+                case Level.Two:
                     if (size == 12)
                     {
                         scoreTopId = this.mContext.Resources.GetString(Resource.String.score_medium_12);
@@ -155,7 +155,7 @@ namespace Takuzu.Android
                         scoreTopId = this.mContext.Resources.GetString(Resource.String.score_medium_16);
                     }
                     break;
-                case Level.Hard:
+                case Level.Three:
                     if (size == 12)
                     {
                         scoreTopId = this.mContext.Resources.GetString(Resource.String.score_hard_12);

@@ -19,7 +19,6 @@ using Android.Graphics.Drawables;
 using Android.Views.Animations;
 
 using Android.Util;
-using Android.Gms.Plus;
 
 
 
@@ -262,6 +261,8 @@ namespace Takuzu.Android
 		View creatErrorViewLine(bool isLine){
 
 			int size = currentGame.CurentGame.Size;
+			// The view is made again when the game shows again, so the old bars are dropped.
+			(isLine ? errorImageViewLine : errorImageViewColumn).Clear ();
 			// Cell edge in pixels is the usable width, or the height in landscape, divided by the
 			// grid size. For example, 1040 / 8 = 130, and an error bar is then 130 / 5 = 26 px
 			// thick.
@@ -565,10 +566,10 @@ namespace Takuzu.Android
 			for (int i = index; i < (index + leghtSequence) ; i++) {
 
 				if (type == LineType.Row) {
-					animateDigitError(errorImageViewGrid[i, row]);
+					animateDigitError(errorImageViewGrid[row, i]);
 				}
 				else{
-					animateDigitError(errorImageViewGrid[row,i]);
+					animateDigitError(errorImageViewGrid[i, row]);
 				}
 			}
 		}
@@ -584,9 +585,9 @@ namespace Takuzu.Android
 		bool rowGameIsFull(LineType type, int index){
 
 			if(type == LineType.Row){
-				return currentGame.CurentGame.Columns.ElementAt (index).IsFull;
-			}else{
 				return currentGame.CurentGame.Rows.ElementAt (index).IsFull;
+			}else{
+				return currentGame.CurentGame.Columns.ElementAt (index).IsFull;
 			}
 		}
 
@@ -595,9 +596,9 @@ namespace Takuzu.Android
 			List<ImageView> list = new List<ImageView>();
 
 			if(type == LineType.Row){
-				list = errorImageViewColumn;
-			}else{
 				list = errorImageViewLine;
+			}else{
+				list = errorImageViewColumn;
 			}
 
 			int count = index.Count();

@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Widget;
-using Android.Text;
 using Android.Graphics;
 using Android.Util;
 using MELVINIX.Takuzu.Algorithms;
@@ -14,9 +13,6 @@ using Android.Gms.Common.Apis;
 using Android.Gms.Common;
 using Android.Gms.Games;
 using Android.Gms.AppStates;
-using Android.Gms.Games.Multiplayer;
-using Android.Gms.Plus;
-using Android.Provider;
 using Android.Views;
 
 namespace Takuzu.Android {
@@ -30,7 +26,7 @@ namespace Takuzu.Android {
 		public MainGridFragment mainGridFragment;
 		public  GameFragment currentGameFragment;
 		public  TakuzuSound sounds;
-		public int currentGamePosition;
+		public int currentGamePosition = -1;
 		public RelativeLayout backButton;
 		public RelativeLayout optionButton;
 		public RelativeLayout okButton;
@@ -99,7 +95,7 @@ namespace Takuzu.Android {
 			};
 			ListGame = saveManager.getAllGame();
 
-			sounds = new TakuzuSound (this, new[] { Resource.Raw.level0, Resource.Raw.level1, Resource.Raw.level2, Resource.Raw.newGame, Resource.Raw.percussionTap, Resource.Raw.win });
+			sounds = new TakuzuSound (this, new[] { Resource.Raw.level0, Resource.Raw.level1, Resource.Raw.level2, Resource.Raw.newGame, Resource.Raw.percussionTap, Resource.Raw.Win, Resource.Raw.Down, Resource.Raw.Erase, Resource.Raw.Error, Resource.Raw.Release, Resource.Raw.Special, Resource.Raw.flipping_card_5, Resource.Raw.sound2 });
 			mainGridFragment = new MainGridFragment ();
 			mainGridFragment.OnClick += delegate(object sender, int position) {
 				// The grid shows one extra cell after the saved games; a position past the last
@@ -288,11 +284,11 @@ namespace Takuzu.Android {
 						size = 12;
 					} 
 					if (lvl1.Checked) {
-						ListGame.Add (new Game (new Generator ().Generate (size, Level.Easy)));
+						ListGame.Add (new Game (new Generator ().Generate (size, Level.One)));
 					} else if (lvl2.Checked) {
-						ListGame.Add (new Game (new Generator ().Generate (size, Level.Medium)));
+						ListGame.Add (new Game (new Generator ().Generate (size, Level.Two)));
 					} else {
-						ListGame.Add (new Game (new Generator ().Generate (size, Level.Hard)));
+						ListGame.Add (new Game (new Generator ().Generate (size, Level.Three)));
 					}
 					mainGridFragment.refreshGrid ();
 					newGame.Dismiss ();

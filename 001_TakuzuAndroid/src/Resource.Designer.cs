@@ -50,11 +50,17 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f04000b
 			public const int fade_out_animation = 2130968587;
 			
+			// aapt resource value: 0x7f040014
+			public const int pop_drop = 2130968596;
+			
 			// aapt resource value: 0x7f04000c
 			public const int pop_in_slide = 2130968588;
 			
 			// aapt resource value: 0x7f04000d
 			public const int pop_out_slide = 2130968589;
+			
+			// aapt resource value: 0x7f040015
+			public const int pulseError = 2130968597;
 			
 			// aapt resource value: 0x7f04000e
 			public const int push_right_in = 2130968590;
@@ -62,8 +68,38 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f04000f
 			public const int push_right_out = 2130968591;
 			
+			// aapt resource value: 0x7f040016
+			public const int right_in = 2130968598;
+			
+			// aapt resource value: 0x7f040017
+			public const int right_out = 2130968599;
+			
+			// aapt resource value: 0x7f040018
+			public const int rotation_dissolution = 2130968600;
+			
+			// aapt resource value: 0x7f040019
+			public const int scale_error_cell = 2130968601;
+			
+			// aapt resource value: 0x7f04001a
+			public const int scale_flipping = 2130968602;
+			
+			// aapt resource value: 0x7f04001b
+			public const int scale_up = 2130968603;
+			
+			// aapt resource value: 0x7f04001c
+			public const int shrink_bounce_down = 2130968604;
+			
 			// aapt resource value: 0x7f040010
 			public const int slide_down = 2130968592;
+			
+			// aapt resource value: 0x7f04001d
+			public const int slide_down_in = 2130968605;
+			
+			// aapt resource value: 0x7f04001e
+			public const int slide_down_out = 2130968606;
+			
+			// aapt resource value: 0x7f04001f
+			public const int slide_in_left = 2130968607;
 			
 			// aapt resource value: 0x7f040011
 			public const int slide_in_right = 2130968593;
@@ -71,8 +107,17 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f040012
 			public const int slide_out_left = 2130968594;
 			
+			// aapt resource value: 0x7f040020
+			public const int slide_out_right = 2130968608;
+			
 			// aapt resource value: 0x7f040013
 			public const int slide_up = 2130968595;
+			
+			// aapt resource value: 0x7f040021
+			public const int slide_up_in = 2130968609;
+			
+			// aapt resource value: 0x7f040022
+			public const int slide_up_out = 2130968610;
 			
 			static Animation() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -521,6 +566,15 @@ namespace Takuzu.Android {
 		
 		public class Color {
 			
+			// aapt resource value: 0x7f090018
+			public const int FontBlackLight = 2131296280;
+			
+			// aapt resource value: 0x7f090019
+			public const int FontGray = 2131296281;
+			
+			// aapt resource value: 0x7f09001a
+			public const int FontOrange = 2131296282;
+			
 			// aapt resource value: 0x7f090015
 			public const int abc_search_url_text_holo = 2131296277;
 			
@@ -952,6 +1006,9 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f02005b
 			public const int backButtonSelector = 2130837595;
 			
+			// aapt resource value: 0x7f0200d5
+			public const int BackTakuzu = 2130837717;
+			
 			// aapt resource value: 0x7f02005c
 			public const int BarButton_Blue_Highlighted = 2130837596;
 			
@@ -972,6 +1029,12 @@ namespace Takuzu.Android {
 			
 			// aapt resource value: 0x7f020062
 			public const int blueButtonSelector = 2130837602;
+			
+			// aapt resource value: 0x7f0200d6
+			public const int bordGreen = 2130837718;
+			
+			// aapt resource value: 0x7f0200d7
+			public const int bordRed = 2130837719;
 			
 			// aapt resource value: 0x7f020063
 			public const int btn1Selector = 2130837603;
@@ -1099,6 +1162,12 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f02008c
 			public const int Default_Portrait = 2130837644;
 			
+			// aapt resource value: 0x7f0200d8
+			public const int error = 2130837720;
+			
+			// aapt resource value: 0x7f0200d9
+			public const int error_line = 2130837721;
+			
 			// aapt resource value: 0x7f02008d
 			public const int ErrorIcon = 2130837645;
 			
@@ -1108,8 +1177,14 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f02008f
 			public const int Facebook_Normal = 2130837647;
 			
+			// aapt resource value: 0x7f0200da
+			public const int greenButton = 2130837722;
+			
 			// aapt resource value: 0x7f020090
 			public const int greenButtonSelector = 2130837648;
+			
+			// aapt resource value: 0x7f0200db
+			public const int greyButton = 2130837723;
 			
 			// aapt resource value: 0x7f020091
 			public const int ic_plusone_medium_off_client = 2130837649;
@@ -1137,6 +1212,9 @@ namespace Takuzu.Android {
 			
 			// aapt resource value: 0x7f020099
 			public const int icon_store = 2130837657;
+			
+			// aapt resource value: 0x7f0200dc
+			public const int Level1CellEmpty = 2130837724;
 			
 			// aapt resource value: 0x7f02009a
 			public const int Level1CellOne = 2130837658;
@@ -1174,8 +1252,14 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f0200a5
 			public const int Level3CellZeroLocked = 2130837669;
 			
+			// aapt resource value: 0x7f0200dd
+			public const int LevelEmpty = 2130837725;
+			
 			// aapt resource value: 0x7f0200a6
 			public const int LightBackground = 2130837670;
+			
+			// aapt resource value: 0x7f0200de
+			public const int line_gradient = 2130837726;
 			
 			// aapt resource value: 0x7f0200a7
 			public const int mr_ic_audio_vol = 2130837671;
@@ -1325,6 +1409,51 @@ namespace Takuzu.Android {
 		
 		public class Id {
 			
+			// aapt resource value: 0x7f0c0080
+			public const int GameBlockContainer = 2131492992;
+			
+			// aapt resource value: 0x7f0c0081
+			public const int GameBlockNotAvailable = 2131492993;
+			
+			// aapt resource value: 0x7f0c0082
+			public const int GameInfo = 2131492994;
+			
+			// aapt resource value: 0x7f0c0083
+			public const int GamePreviewContainer = 2131492995;
+			
+			// aapt resource value: 0x7f0c0084
+			public const int GameProgress = 2131492996;
+			
+			// aapt resource value: 0x7f0c0085
+			public const int GameProgressBar = 2131492997;
+			
+			// aapt resource value: 0x7f0c0086
+			public const int GooglePlayGamesButton = 2131492998;
+			
+			// aapt resource value: 0x7f0c0087
+			public const int GooglePlayGamesText = 2131492999;
+			
+			// aapt resource value: 0x7f0c0088
+			public const int GroupeError = 2131493000;
+			
+			// aapt resource value: 0x7f0c0089
+			public const int GroupeSound = 2131493001;
+			
+			// aapt resource value: 0x7f0c008a
+			public const int MainGrid = 2131493002;
+			
+			// aapt resource value: 0x7f0c008b
+			public const int RadioError = 2131493003;
+			
+			// aapt resource value: 0x7f0c008c
+			public const int RadioNoError = 2131493004;
+			
+			// aapt resource value: 0x7f0c008d
+			public const int RadioNoSon = 2131493005;
+			
+			// aapt resource value: 0x7f0c008e
+			public const int RadioSon = 2131493006;
+			
 			// aapt resource value: 0x7f0c001f
 			public const int action_bar = 2131492895;
 			
@@ -1372,6 +1501,9 @@ namespace Takuzu.Android {
 			
 			// aapt resource value: 0x7f0c0071
 			public const int backButton = 2131492977;
+			
+			// aapt resource value: 0x7f0c008f
+			public const int backButtonText = 2131493007;
 			
 			// aapt resource value: 0x7f0c0016
 			public const int beginning = 2131492886;
@@ -1427,11 +1559,20 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f0c005b
 			public const int button_undo = 2131492955;
 			
+			// aapt resource value: 0x7f0c0090
+			public const int buyButton = 2131493008;
+			
 			// aapt resource value: 0x7f0c0040
 			public const int buy_games_button = 2131492928;
 			
 			// aapt resource value: 0x7f0c0042
 			public const int buy_item_container = 2131492930;
+			
+			// aapt resource value: 0x7f0c0091
+			public const int cancelDialogButton = 2131493009;
+			
+			// aapt resource value: 0x7f0c0092
+			public const int cancelbutton = 2131493010;
 			
 			// aapt resource value: 0x7f0c0030
 			public const int checkbox = 2131492912;
@@ -1442,8 +1583,14 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f0c007c
 			public const int classement_button = 2131492988;
 			
+			// aapt resource value: 0x7f0c0093
+			public const int clearButton = 2131493011;
+			
 			// aapt resource value: 0x7f0c0010
 			public const int collapseActionView = 2131492880;
+			
+			// aapt resource value: 0x7f0c0094
+			public const int confirmbutton = 2131493012;
 			
 			// aapt resource value: 0x7f0c007d
 			public const int connect_play_button = 2131492989;
@@ -1451,8 +1598,14 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f0c007e
 			public const int connect_play_txt = 2131492990;
 			
+			// aapt resource value: 0x7f0c0095
+			public const int container_view_preview = 2131493013;
+			
 			// aapt resource value: 0x7f0c002b
 			public const int default_activity_button = 2131492907;
+			
+			// aapt resource value: 0x7f0c0096
+			public const int descriptionPrice = 2131493014;
 			
 			// aapt resource value: 0x7f0c0046
 			public const int dial_text = 2131492934;
@@ -1465,6 +1618,12 @@ namespace Takuzu.Android {
 			
 			// aapt resource value: 0x7f0c0014
 			public const int dialog = 2131492884;
+			
+			// aapt resource value: 0x7f0c0097
+			public const int dialogMessage = 2131493015;
+			
+			// aapt resource value: 0x7f0c0098
+			public const int dialogTitle = 2131493016;
 			
 			// aapt resource value: 0x7f0c0009
 			public const int disableHome = 2131492873;
@@ -1484,11 +1643,17 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f0c002f
 			public const int expanded_menu = 2131492911;
 			
+			// aapt resource value: 0x7f0c0099
+			public const int fragment_container = 2131493017;
+			
 			// aapt resource value: 0x7f0c005f
 			public const int gameGridView = 2131492959;
 			
 			// aapt resource value: 0x7f0c0063
 			public const int gameInfoView = 2131492963;
+			
+			// aapt resource value: 0x7f0c009a
+			public const int gamePreview = 2131493018;
 			
 			// aapt resource value: 0x7f0c005a
 			public const int game_footer = 2131492954;
@@ -1520,11 +1685,23 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f0c002a
 			public const int image = 2131492906;
 			
+			// aapt resource value: 0x7f0c009b
+			public const int imageLayout = 2131493019;
+			
 			// aapt resource value: 0x7f0c0061
 			public const int imageView1 = 2131492961;
 			
 			// aapt resource value: 0x7f0c0064
 			public const int infoGrid = 2131492964;
+			
+			// aapt resource value: 0x7f0c009c
+			public const int level1Button = 2131493020;
+			
+			// aapt resource value: 0x7f0c009d
+			public const int level2Button = 2131493021;
+			
+			// aapt resource value: 0x7f0c009e
+			public const int level3Button = 2131493022;
 			
 			// aapt resource value: 0x7f0c0006
 			public const int listMode = 2131492870;
@@ -1553,6 +1730,9 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f0c0018
 			public const int middle = 2131492888;
 			
+			// aapt resource value: 0x7f0c009f
+			public const int navBarTitle = 2131493023;
+			
 			// aapt resource value: 0x7f0c006f
 			public const int navbar_title = 2131492975;
 			
@@ -1577,11 +1757,20 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f0c0059
 			public const int num4 = 2131492953;
 			
+			// aapt resource value: 0x7f0c00a0
+			public const int okbutton = 2131493024;
+			
+			// aapt resource value: 0x7f0c00a1
+			public const int optionButton = 2131493025;
+			
 			// aapt resource value: 0x7f0c0065
 			public const int percentFinish = 2131492965;
 			
 			// aapt resource value: 0x7f0c0068
 			public const int popup_view = 2131492968;
+			
+			// aapt resource value: 0x7f0c00a2
+			public const int productLayout = 2131493026;
 			
 			// aapt resource value: 0x7f0c0066
 			public const int progressCompletion = 2131492966;
@@ -1612,6 +1801,24 @@ namespace Takuzu.Android {
 			
 			// aapt resource value: 0x7f0c007b
 			public const int realisation_button = 2131492987;
+			
+			// aapt resource value: 0x7f0c00a3
+			public const int redoButton = 2131493027;
+			
+			// aapt resource value: 0x7f0c00a4
+			public const int relativeLayoutPartager = 2131493028;
+			
+			// aapt resource value: 0x7f0c00a5
+			public const int relativeLayoutScore = 2131493029;
+			
+			// aapt resource value: 0x7f0c00a6
+			public const int relativeLayoutTrophy = 2131493030;
+			
+			// aapt resource value: 0x7f0c00a7
+			public const int relativeLayoutTuto = 2131493031;
+			
+			// aapt resource value: 0x7f0c00a8
+			public const int resolveButton = 2131493032;
 			
 			// aapt resource value: 0x7f0c001b
 			public const int satellite = 2131492891;
@@ -1670,6 +1877,18 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f0c0051
 			public const int size3 = 2131492945;
 			
+			// aapt resource value: 0x7f0c00a9
+			public const int sizeLargeButton = 2131493033;
+			
+			// aapt resource value: 0x7f0c00aa
+			public const int sizeMediumButton = 2131493034;
+			
+			// aapt resource value: 0x7f0c00ab
+			public const int sizeSmallButton = 2131493035;
+			
+			// aapt resource value: 0x7f0c00ac
+			public const int solveDialogButton = 2131493036;
+			
 			// aapt resource value: 0x7f0c0021
 			public const int split_action_bar = 2131492897;
 			
@@ -1682,8 +1901,23 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f0c001c
 			public const int terrain = 2131492892;
 			
+			// aapt resource value: 0x7f0c00ad
+			public const int timerTenMin = 2131493037;
+			
+			// aapt resource value: 0x7f0c00ae
+			public const int timerTenSec = 2131493038;
+			
+			// aapt resource value: 0x7f0c00af
+			public const int timerUnityMin = 2131493039;
+			
+			// aapt resource value: 0x7f0c00b0
+			public const int timerUnitySec = 2131493040;
+			
 			// aapt resource value: 0x7f0c002e
 			public const int title = 2131492910;
+			
+			// aapt resource value: 0x7f0c00b1
+			public const int titleTextView = 2131493041;
 			
 			// aapt resource value: 0x7f0c003f
 			public const int title_nb_games = 2131492927;
@@ -1699,6 +1933,9 @@ namespace Takuzu.Android {
 			
 			// aapt resource value: 0x7f0c0041
 			public const int txt_price_game = 2131492929;
+			
+			// aapt resource value: 0x7f0c00b2
+			public const int undoButton = 2131493042;
 			
 			// aapt resource value: 0x7f0c0024
 			public const int up = 2131492900;
@@ -1807,6 +2044,12 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f030017
 			public const int abc_simple_decor = 2130903063;
 			
+			// aapt resource value: 0x7f03002a
+			public const int ActionDialog = 2130903082;
+			
+			// aapt resource value: 0x7f03002b
+			public const int Buy = 2130903083;
+			
 			// aapt resource value: 0x7f030018
 			public const int BuyRowView = 2130903064;
 			
@@ -1819,8 +2062,17 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f03001b
 			public const int DialogNewGame = 2130903067;
 			
+			// aapt resource value: 0x7f03002c
+			public const int DialogNewGameLargestandPhone = 2130903084;
+			
 			// aapt resource value: 0x7f03001c
 			public const int DialogNewGameTab = 2130903068;
+			
+			// aapt resource value: 0x7f03002d
+			public const int DialogNewGameTablet = 2130903085;
+			
+			// aapt resource value: 0x7f03002e
+			public const int Game = 2130903086;
 			
 			// aapt resource value: 0x7f03001d
 			public const int GameActivityLayoutLandscape = 2130903069;
@@ -1831,8 +2083,23 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f03001f
 			public const int GameCellMainGrid = 2130903071;
 			
+			// aapt resource value: 0x7f03002f
+			public const int GameInList = 2130903087;
+			
+			// aapt resource value: 0x7f030030
+			public const int GameLandscape = 2130903088;
+			
+			// aapt resource value: 0x7f030031
+			public const int layout_activity_tuto = 2130903089;
+			
+			// aapt resource value: 0x7f030032
+			public const int layout_view_loading_screen = 2130903090;
+			
 			// aapt resource value: 0x7f030020
 			public const int Main = 2130903072;
+			
+			// aapt resource value: 0x7f030033
+			public const int Main_Grid = 2130903091;
 			
 			// aapt resource value: 0x7f030021
 			public const int MainGridViewFragment = 2130903073;
@@ -1846,11 +2113,20 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f030024
 			public const int mr_media_route_list_item = 2130903076;
 			
+			// aapt resource value: 0x7f030034
+			public const int NavBar = 2130903092;
+			
 			// aapt resource value: 0x7f030025
 			public const int NavigationBar = 2130903077;
 			
+			// aapt resource value: 0x7f030035
+			public const int OptionsFragment = 2130903093;
+			
 			// aapt resource value: 0x7f030026
 			public const int OptionsView = 2130903078;
+			
+			// aapt resource value: 0x7f030036
+			public const int ProductItem = 2130903094;
 			
 			// aapt resource value: 0x7f030027
 			public const int SplashLayout = 2130903079;
@@ -1877,17 +2153,50 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f050001
 			public const int DigitUnset = 2131034113;
 			
+			// aapt resource value: 0x7f050006
+			public const int Down = 2131034118;
+			
+			// aapt resource value: 0x7f050007
+			public const int Erase = 2131034119;
+			
 			// aapt resource value: 0x7f050002
 			public const int Error = 2131034114;
 			
 			// aapt resource value: 0x7f050003
 			public const int Intro = 2131034115;
 			
+			// aapt resource value: 0x7f050008
+			public const int Release = 2131034120;
+			
 			// aapt resource value: 0x7f050004
 			public const int Solve = 2131034116;
 			
+			// aapt resource value: 0x7f050009
+			public const int Special = 2131034121;
+			
 			// aapt resource value: 0x7f050005
 			public const int Win = 2131034117;
+			
+			// aapt resource value: 0x7f05000a
+			public const int flipping_card_5 = 2131034122;
+			
+			// aapt resource value: 0x7f05000b
+			public const int level0 = 2131034123;
+			
+			// aapt resource value: 0x7f05000c
+			public const int level1 = 2131034124;
+			
+			// aapt resource value: 0x7f05000d
+			public const int level2 = 2131034125;
+			
+			// aapt resource value: 0x7f05000e
+			public const int newGame = 2131034126;
+			
+			// aapt resource value: 0x7f05000f
+			public const int percussionTap = 2131034127;
+			
+			// aapt resource value: 0x7f050010
+			public const int sound2 = 2131034128;
 			
 			static Raw() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1932,11 +2241,17 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f06005c
 			public const int DISCONNECT = 2131099740;
 			
+			// aapt resource value: 0x7f060076
+			public const int DetailGameBlock = 2131099766;
+			
 			// aapt resource value: 0x7f060049
 			public const int GAMES_LEFT = 2131099721;
 			
 			// aapt resource value: 0x7f060039
 			public const int GAME_CENTER = 2131099705;
+			
+			// aapt resource value: 0x7f060077
+			public const int GameComplete = 2131099767;
 			
 			// aapt resource value: 0x7f060032
 			public const int HELP = 2131099698;
@@ -1949,6 +2264,9 @@ namespace Takuzu.Android {
 			
 			// aapt resource value: 0x7f060043
 			public const int LEVEL_TITLE = 2131099715;
+			
+			// aapt resource value: 0x7f060078
+			public const int Level = 2131099768;
 			
 			// aapt resource value: 0x7f060048
 			public const int NEW_GAME = 2131099720;
@@ -2001,6 +2319,9 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f060030
 			public const int STORE = 2131099696;
 			
+			// aapt resource value: 0x7f060079
+			public const int ShareToGetKey = 2131099769;
+			
 			// aapt resource value: 0x7f06002f
 			public const int TAKUZU = 2131099695;
 			
@@ -2042,6 +2363,9 @@ namespace Takuzu.Android {
 			
 			// aapt resource value: 0x7f060055
 			public const int UPDATING_STORE = 2131099733;
+			
+			// aapt resource value: 0x7f06007a
+			public const int UnlimitedGame = 2131099770;
 			
 			// aapt resource value: 0x7f06003a
 			public const int VIEW = 2131099706;
@@ -2115,6 +2439,36 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f06006b
 			public const int achiev_lvl3_fast = 2131099755;
 			
+			// aapt resource value: 0x7f06007b
+			public const int achievement_Animal_Poussin_Take_It_Easy = 2131099771;
+			
+			// aapt resource value: 0x7f06007c
+			public const int achievement_Laborer_Puma_Zzzzzz = 2131099772;
+			
+			// aapt resource value: 0x7f06007d
+			public const int achievement_TakuzuFanatic = 2131099773;
+			
+			// aapt resource value: 0x7f06007e
+			public const int achievement_easy_mode = 2131099774;
+			
+			// aapt resource value: 0x7f06007f
+			public const int achievement_easy_speedy = 2131099775;
+			
+			// aapt resource value: 0x7f060080
+			public const int achievement_hard_mode = 2131099776;
+			
+			// aapt resource value: 0x7f060081
+			public const int achievement_hard_speedy = 2131099777;
+			
+			// aapt resource value: 0x7f060082
+			public const int achievement_medium_mode = 2131099778;
+			
+			// aapt resource value: 0x7f060083
+			public const int achievement_medium_speedy = 2131099779;
+			
+			// aapt resource value: 0x7f060084
+			public const int activerGooglePlay = 2131099780;
+			
 			// aapt resource value: 0x7f060061
 			public const int app_id = 2131099745;
 			
@@ -2139,6 +2493,9 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f060027
 			public const int auth_client_using_bad_version_title = 2131099687;
 			
+			// aapt resource value: 0x7f060085
+			public const int button_back = 2131099781;
+			
 			// aapt resource value: 0x7f06006f
 			public const int classement_1x12 = 2131099759;
 			
@@ -2156,6 +2513,12 @@ namespace Takuzu.Android {
 			
 			// aapt resource value: 0x7f060074
 			public const int classement_3x8 = 2131099764;
+			
+			// aapt resource value: 0x7f060086
+			public const int clearmessage = 2131099782;
+			
+			// aapt resource value: 0x7f060087
+			public const int clearmessageTitle = 2131099783;
 			
 			// aapt resource value: 0x7f060019
 			public const int common_google_play_services_enable_button = 2131099673;
@@ -2217,6 +2580,9 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f060026
 			public const int common_signin_button_text_long = 2131099686;
 			
+			// aapt resource value: 0x7f060088
+			public const int desactiverGooglPlay = 2131099784;
+			
 			// aapt resource value: 0x7f060063
 			public const int gamehelper_app_misconfigured = 2131099747;
 			
@@ -2232,8 +2598,14 @@ namespace Takuzu.Android {
 			// aapt resource value: 0x7f060075
 			public const int games = 2131099765;
 			
+			// aapt resource value: 0x7f060089
+			public const int level = 2131099785;
+			
 			// aapt resource value: 0x7f06002d
 			public const int location_client_powered_by_google = 2131099693;
+			
+			// aapt resource value: 0x7f06008a
+			public const int lookAtThisApp = 2131099786;
 			
 			// aapt resource value: 0x7f060002
 			public const int mr_media_route_button_content_description = 2131099650;
@@ -2252,6 +2624,51 @@ namespace Takuzu.Android {
 			
 			// aapt resource value: 0x7f060001
 			public const int mr_user_route_category_name = 2131099649;
+			
+			// aapt resource value: 0x7f06008b
+			public const int name = 2131099787;
+			
+			// aapt resource value: 0x7f06008c
+			public const int optionsTitle = 2131099788;
+			
+			// aapt resource value: 0x7f06008d
+			public const int provideTitle = 2131099789;
+			
+			// aapt resource value: 0x7f06008e
+			public const int replay = 2131099790;
+			
+			// aapt resource value: 0x7f06008f
+			public const int resolved = 2131099791;
+			
+			// aapt resource value: 0x7f060090
+			public const int score_easy_12 = 2131099792;
+			
+			// aapt resource value: 0x7f060091
+			public const int score_easy_16 = 2131099793;
+			
+			// aapt resource value: 0x7f060092
+			public const int score_hard_12 = 2131099794;
+			
+			// aapt resource value: 0x7f060093
+			public const int score_hard_16 = 2131099795;
+			
+			// aapt resource value: 0x7f060094
+			public const int score_medium_12 = 2131099796;
+			
+			// aapt resource value: 0x7f060095
+			public const int score_medium_16 = 2131099797;
+			
+			// aapt resource value: 0x7f060096
+			public const int sresolvemessage = 2131099798;
+			
+			// aapt resource value: 0x7f060097
+			public const int title_game_left = 2131099799;
+			
+			// aapt resource value: 0x7f060098
+			public const int title_unlimited_games = 2131099800;
+			
+			// aapt resource value: 0x7f060099
+			public const int tutorialTitle = 2131099801;
 			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

@@ -9,7 +9,6 @@ namespace Takuzu.Android
     using MELVINIX.Takuzu.Algorithms;
     using MELVINIX.Takuzu.Model;
     using MELVINIX.Takuzu.Model.Validators;
-    using MELVINIX.Takuzu.Serialization;
 
     using global::Android.Content;
     using global::Android.Content.PM;
@@ -33,7 +32,6 @@ namespace Takuzu.Android
     using RelativeLayout = global::Android.Widget.RelativeLayout;
     using FrameLayout = global::Android.Widget.FrameLayout;
     using TextView = global::Android.Widget.TextView;
-    using Java.IO;
     using global::Android.Gms.Common;
     using global::Android.Widget;
     using global::Android.Views;
@@ -123,7 +121,7 @@ namespace Takuzu.Android
             ((MainActivity)this.Activity).okButton.Visibility = ViewStates.Invisible;
 
             // tuto
-            this.tutoGame = new Game(new Generator().Generate(4, Level.Easy));
+            this.tutoGame = new Game(new Generator().Generate(4, Level.One));
             validator.GenerateErrors = true;
             this.setTutoGameView();
         }
@@ -335,7 +333,7 @@ namespace Takuzu.Android
                     this.listImg.Add(buble);
                     buble.LayoutParameters = params2;
 
-                    if (cell.Digit != Digit.Empty)
+                    if (cell.Digit != Digit.None)
                     {
                         if (cell.IsLocked)
                         {
@@ -367,7 +365,7 @@ namespace Takuzu.Android
 
                             cell.Digit = cell.Digit.GetNext();
 
-                            if (cell.Digit != Digit.Empty)
+                            if (cell.Digit != Digit.None)
                             {
                                 if (((MainActivity)this.Activity).saveManager.getOptionSound())
                                 {
@@ -470,7 +468,7 @@ namespace Takuzu.Android
                 if (((MainActivity)this.Activity).saveManager.getOptionSound())
                 {
                     /* alert */
-                    ((MainActivity)this.Activity).sounds.PlaySound(Resource.Raw.error);
+                    ((MainActivity)this.Activity).sounds.PlaySound(Resource.Raw.Error);
                 }
 
                 // row
