@@ -217,7 +217,7 @@ namespace Android.App
 		public string Theme { get; set; }
 		public bool MainLauncher { get; set; }
 		public bool NoHistory { get; set; }
-		public ScreenOrientation ScreenOrientation { get; set; }
+		public ScreenOrientation ScreenOrientation { get; set; } = ScreenOrientation.Unspecified;
 	}
 
 	public enum Result { Canceled = 0, Ok = -1 }
