@@ -817,6 +817,13 @@ namespace Takuzu.Android
 
 			((MainActivity)Activity).buyButton.Visibility = ViewStates.Visible;
 		}
+
+		public override void OnDestroy ()
+		{
+			base.OnDestroy ();
+			// The game screen is left for good: no game is open, so a rotation reopens none.
+			((MainActivity)Activity).currentGamePosition = -1;
+		}
 		void setTimer()
 		{
 			myTimer = new Timer (currentGame.Time);

@@ -344,6 +344,7 @@ namespace Takuzu.Android {
 		public void removeCurrentGame() {
 			if (currentGamePosition != -1) {
 				ListGame.RemoveAt (currentGamePosition);
+				currentGamePosition = -1;
 			}
 			mainGridFragment.refreshGrid ();
 		}

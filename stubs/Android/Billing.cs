@@ -57,11 +57,13 @@ namespace Xamarin.InAppBilling
 		/// <summary>The purchases the store holds: only a test adds one.</summary>
 		public static readonly List<Purchase> Purchases = new List<Purchase>();
 
-		/// <summary>One product for each id asked for; no price is invented.</summary>
+		/// <summary>One product for each id asked for; no price is invented. The answer comes later on the UI queue, as a service's does, never before the caller goes on.</summary>
 		public Task<IList<Product>> QueryInventoryAsync(IList<string> skuList, string itemType)
 		{
 			Device.Log("store: products asked for: " + string.Join(", ", skuList));
-			return Task.Run(() => (IList<Product>)skuList.Select(id => new Product { ProductId = id, Title = id, Price = "" }).ToList());
+			var answer = new TaskCompletionSource<IList<Product>>(TaskCreationOptions.RunContinuationsAsynchronously);
+			Device.Post(() => answer.SetResult(skuList.Select(id => new Product { ProductId = id, Title = id, Price = "" }).ToList()));
+			return answer.Task;
 		}
 
 		public void BuyProduct(Product product) { Device.Log("store: buy " + product.ProductId + ": this store takes no payment, no purchase made"); }
