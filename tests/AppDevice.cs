@@ -13,6 +13,13 @@ namespace Takuzu.Tests
 	/// <summary>Starts the app on the device stand-in, as the device start does.</summary>
 	internal static class AppDevice
 	{
+		// A saved easy 4x4 game: its given cells are upper case. Rows of the solution: 1010 1100 0011 0101.
+		public const string Puzzle = "I.....OO......O.", Solution = "IOIOIIOOOOIIOIOI";
+
+		public static MainActivity Main => (MainActivity)Device.Top;
+		public static global::Android.Widget.GridView List => Device.Find<global::Android.Widget.GridView>(Resource.Id.MainGrid);
+		public static void Tap(int id) => Device.Tap(Device.Find<global::Android.Views.View>(id));
+
 		public static string NewDataDir()
 		{
 			return Path.Combine(Path.GetTempPath(), "takuzu-tests", Guid.NewGuid().ToString("N"));
@@ -29,9 +36,8 @@ namespace Takuzu.Tests
 		/// <summary>Taps the last tile, picks the level and size buttons and confirms; waits for the game screen.</summary>
 		public static GameFragment NewGame(int levelButton, int sizeButton)
 		{
-			var main = (MainActivity)Device.Top;
-			var grid = Device.Find<global::Android.Widget.GridView>(Resource.Id.MainGrid);
-			Device.Tap(Device.Run(() => grid.GetChildAt(grid.ChildCount - 1)));
+			var main = Main;
+			Device.Tap(Device.Run(() => List.GetChildAt(List.ChildCount - 1)));
 			Device.Tap(Device.Find<global::Android.Widget.RadioButton>(levelButton));
 			Device.Tap(Device.Find<global::Android.Widget.RadioButton>(sizeButton));
 			Device.Tap(Device.Find<global::Android.Widget.Button>(Resource.Id.confirmbutton));

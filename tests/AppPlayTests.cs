@@ -10,22 +10,18 @@ using MELVINIX.Takuzu.Model;
 using Takuzu.Android;
 using Xamarin.InAppBilling;
 using Xunit;
+using static Takuzu.Tests.AppDevice;
 
 namespace Takuzu.Tests
 {
 	/// <summary>Jobs A1-A10: the splash, the game list, a new game and playing it, on the device stand-in.</summary>
 	public class AppPlayTests
 	{
-		// A saved easy 4x4 game. Its editable cells are numbered 3-14 on the game screen (back is 1,
+		// On the screen of the saved 4x4 game the editable cells are numbered 3-14 (back is 1,
 		// options 2), then undo 15, redo 16, clear 17, solve 18.
-		const string Puzzle = "I.....OO......O.", Solution = "IOIOIIOOOOIIOIOI";
-
-		static MainActivity Main => (MainActivity)Device.Top;
 		static GameFragment Game => Main.currentGameFragment;
-		static GridView List => Device.Find<GridView>(Resource.Id.MainGrid);
 		static int Free => Device.Run(() => Main.saveManager.getNBGameLeft());
 		static string TileText(int tile, int id) => Device.Run(() => List.GetChildAt(tile).FindViewById<TextView>(id).Text);
-		static void Tap(int id) => Device.Tap(Device.Find<View>(id));
 		static void TapLastTile() => Device.Tap(Device.Run(() => List.GetChildAt(List.ChildCount - 1)));
 		static bool Enabled(int id) => Device.Run(() => Device.Find<View>(id).Enabled);
 		static bool ListShown() => Main.FragmentManager.FindFragmentById<MainGridFragment>(Resource.Id.fragment_container) != null;

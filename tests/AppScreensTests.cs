@@ -12,18 +12,13 @@ using MELVINIX.Takuzu.Model;
 using Takuzu.Android;
 using Xamarin.InAppBilling;
 using Xunit;
+using static Takuzu.Tests.AppDevice;
 
 namespace Takuzu.Tests
 {
 	/// <summary>Jobs A11-A19: resolve, options, tutorial, store, saved games, tablet, Play Games sign-in, billing, fonts.</summary>
 	public class AppScreensTests
 	{
-		// A saved easy 4x4 game; rows of the solution: 1010 1100 0011 0101.
-		const string Puzzle = "I.....OO......O.", Solution = "IOIOIIOOOOIIOIOI";
-
-		static MainActivity Main => (MainActivity)Device.Top;
-		static GridView List => Device.Find<GridView>(Resource.Id.MainGrid);
-		static void Tap(int id) => Device.Tap(Device.Find<View>(id));
 		static bool Shown<T>() where T : Fragment => Main.FragmentManager.FindFragmentById<T>(Resource.Id.fragment_container) != null;
 		static bool Connected => Device.Run(() => Main.mGoogleApiClient.IsConnected && Main.mAchievManager != null);
 		static bool Seen(string part) { lock (Device.Logged) return Device.Logged.Any(l => l.Contains(part)); }
