@@ -104,8 +104,6 @@ namespace Android.Content
 			return chooser;
 		}
 
-		public string GetStringExtra(string name) { return Extras.TryGetValue(name, out var v) ? v as string : null; }
-
 		internal string Describe()
 		{
 			string extras = string.Join(", ", Extras.Select(e => e.Key + "=" + (e.Value is Intent i ? "(" + i.Describe() + ")" : "\"" + e.Value + "\"")));

@@ -40,7 +40,6 @@ namespace Android.Graphics
 
 	public struct Color
 	{
-		public int ToArgb() { return argb; }
 		readonly int argb;
 		public Color(int argb) { this.argb = argb; }
 		public static Color Transparent => new Color(0);
