@@ -24,6 +24,8 @@ namespace Takuzu.Tests
 			Assert.Equal(Digit.One, grid[1, 3].Digit);
 			Assert.Equal("O1.I0..1........", grid.ToString(false, true));
 			Assert.Equal(string.Join(Environment.NewLine, "0 1 . 1", "0 . . 1", ". . . .", ". . . ."), grid.ToString(true, false));
+			// A line of given cells only is complete.
+			Assert.Equal(100, new Grid("OIIO............").Rows[0].GetCompletionPercentage());
 		}
 
 		[Theory]

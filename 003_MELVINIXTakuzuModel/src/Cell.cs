@@ -59,7 +59,7 @@ namespace MELVINIX.Takuzu.Model
 			}
 		}
 
-		private Digit digit;
+		private Digit digit = Digit.None;
 		public Digit Digit
 		{
 			get { return digit; }

@@ -181,7 +181,7 @@ namespace MELVINIX.Takuzu.Model
 
         /// <summary>
         /// Only unlocked cells count, and the result is truncated, so 2 filled of 3 unlocked gives
-        /// 66.
+        /// 66. With no unlocked cell, the collection is complete: 100.
         /// </summary>
         public int GetCompletionPercentage()
         {
@@ -203,6 +203,8 @@ namespace MELVINIX.Takuzu.Model
             }
 
             // compute the completion percentage
+            if (numUnlockedCells == 0)
+                return 100;
             return (int)(100.0 * numDefinedCells / numUnlockedCells);
         }
         #endregion

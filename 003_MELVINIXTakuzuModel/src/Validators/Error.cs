@@ -17,7 +17,7 @@ namespace MELVINIX.Takuzu.Model.Validators
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return LineType.GetHashCode();
 		}
 	}
 }
