@@ -98,6 +98,9 @@ namespace Takuzu.Tests
 			Assert.Equal("Level 1 - 4x4: back options", gameBar);
 			OpenOptions();
 			Assert.Equal("Options: ok store", NavBar());
+			// Leaving the app and coming back keeps the options screen's bar.
+			Device.Home();
+			Assert.Equal("Options: ok store", NavBar());
 			Assert.Equal(Resource.Id.RadioError, Device.Find<RadioGroup>(Resource.Id.GroupeError).CheckedRadioButtonId);
 			Tap(Resource.Id.RadioNoError);
 			Tap(Resource.Id.RadioNoSon);
@@ -295,6 +298,8 @@ namespace Takuzu.Tests
 			Assert.Equal(2, Device.Run(() => Main.ListGame.Count));
 			Device.Tap(Device.Run(() => List.GetChildAt(1)));
 			Assert.True(Device.WaitUntil(Shown<GameFragment>));
+			// Saved again while away, before the game goes.
+			Device.Home();
 			Tap(Resource.Id.resolveButton);
 			Tap(Resource.Id.solveDialogButton);
 			Device.Quit();
@@ -314,10 +319,11 @@ namespace Takuzu.Tests
 			var game = AppDevice.NewGame(Resource.Id.level1Button, Resource.Id.sizeSmallButton).currentGame;
 			Assert.Equal(tablet ? 6 : 4, game.CurentGame.Size);
 			Device.Rotate();
-			Assert.Equal(!tablet, AppDevice.Logged("rotation: the activity keeps its orientation (Locked)"));
+			Assert.Equal(!tablet, AppDevice.Logged("rotation: the activity keeps its orientation (Portrait)"));
 			Assert.Equal(tablet, Device.Top != first);
 			Assert.True(Device.WaitUntil(() => Shown<GameFragment>() && Main.currentGameFragment.currentGame != null));
 			Assert.Equal(game.GeneratedGame.Puzzle.ToString(), Main.currentGameFragment.currentGame.GeneratedGame.Puzzle.ToString());
+			Assert.True(Device.WaitUntil(() => Connected));
 			Assert.Equal(!tablet, Main.isPortrait);
 			Assert.Equal("Level 1 - " + game.CurentGame.Size + "x" + game.CurentGame.Size + ": back options", NavBar());
 
@@ -346,6 +352,9 @@ namespace Takuzu.Tests
 				Tap(Resource.Id.GooglePlayGamesButton);
 				Assert.True(Device.WaitUntil(() => Shown<MainGridFragment>() && !Connected));
 			}
+			// Leaving the app and coming back signs in again, unless signed out.
+			Device.Home();
+			Assert.Equal(!signOut, Device.WaitUntil(() => Connected, 1));
 			Device.Quit();
 			AppDevice.Start(dataDir: data);
 			if (signOut) Device.Wait(0.2);

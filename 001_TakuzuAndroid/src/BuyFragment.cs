@@ -111,9 +111,9 @@ namespace Takuzu.Android
 			}
         }
         // When we close the window
-        public override void OnStop()
+        public override void OnDestroyView()
         {
-            base.OnStop();
+            base.OnDestroyView();
 
             ((MainActivity)Activity).okButton.Visibility = ViewStates.Invisible;
             ((MainActivity)Activity).optionButton.Visibility = ViewStates.Visible;

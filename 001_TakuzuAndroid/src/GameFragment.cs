@@ -506,7 +506,7 @@ namespace Takuzu.Android
 		private void validateModification(Object source, System.Timers.ElapsedEventArgs e){
 			// Switching the timer off makes it fire once, so validation runs a single time per
 			// pause instead of every second.
-			aTimer.Enabled = false;
+			((System.Timers.Timer)source).Enabled = false;
 			full = currentGame.CurentGame.IsFull;
 			validator.Validate (currentGame.CurentGame);
 			errorList = validator.Errors.ToList ();
@@ -807,9 +807,9 @@ namespace Takuzu.Android
 			((MainActivity)Activity).buyButton.Visibility = ViewStates.Visible;
 		}
 
-		public override void OnStop ()
+		public override void OnDestroyView ()
 		{
-			base.OnStop ();
+			base.OnDestroyView ();
 			((MainActivity)Activity).optionButton.Enabled = true;
 
 			((MainActivity)Activity).backButton.Visibility = ViewStates.Invisible;
@@ -821,8 +821,12 @@ namespace Takuzu.Android
 		public override void OnDestroy ()
 		{
 			base.OnDestroy ();
-			// The game screen is left for good: no game is open, so a rotation reopens none.
+			// The game screen is left for good: no game is open, so a rotation reopens none, and
+			// a pending check is dropped.
 			((MainActivity)Activity).currentGamePosition = -1;
+			if (aTimer != null) {
+				aTimer.Enabled = false;
+			}
 		}
 		void setTimer()
 		{

@@ -50,7 +50,7 @@ namespace Takuzu.Android {
 			// Phones are held in portrait; tablets may rotate and use separate layouts.
 			if (!isTablet) {
 				RequestedOrientation = ScreenOrientation.Portrait;
-				RequestedOrientation = ScreenOrientation.Locked;
+				RequestedOrientation = ScreenOrientation.Portrait;
 			} 
 
 			if (bundle != null) {
@@ -118,12 +118,12 @@ namespace Takuzu.Android {
 			// Connects on first launch or when the player was signed in last time;
 			// disconnectGooglePlayGame clears that flag so a sign-out sticks.
 			if (saveManager.isFirstLaunch() || saveManager.isGPGConnected()) {
-				if (!screenChanged) {
+				if (!screenChanged || bundle.GetBoolean ("gpg_connected")) {
 					connectGooglePlayGame ();
 				}
 			}
 			// Set after the connect check so that a later re-creation from a saved state
-			// (rotation) does not start a second sign-in.
+			// (rotation) does not start a second sign-in; a client that was connected connects again.
 			screenChanged = true;
 			// A saved position of -1 means no game was open; otherwise the game is reopened only
 			// if it still exists in ListGame.
@@ -352,12 +352,16 @@ namespace Takuzu.Android {
 		protected override void OnStart ()
 		{
 			base.OnStart ();
+			// The connection dropped in OnStop is made again, unless the player signed out.
+			if (mAchievManager != null) {
+				connectGooglePlayGame ();
+			}
 		}
 
 		protected override void OnResume ()
 		{
 			// OnCreate always builds the client, so this only runs if it was cleared; the
-			// connection dropped in OnStop is not restored here.
+			// connection dropped in OnStop is restored in OnStart.
 			if (mGoogleApiClient == null) {
 				mGoogleApiClient = new GoogleApiClientBuilder (this, this, this)
 					.AddApi (GamesClass.Api).AddApi(AppStateManager.Api)
@@ -444,6 +448,7 @@ namespace Takuzu.Android {
 			// OnCreate with -1 as the default.
 			outState.PutInt ("click_count", currentGamePosition);
 			outState.PutBoolean("screen_changed", screenChanged);
+			outState.PutBoolean("gpg_connected", mGoogleApiClient.IsConnected);
 			base.OnSaveInstanceState (outState);
 		}
 	

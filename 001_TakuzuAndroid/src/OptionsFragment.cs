@@ -12,7 +12,7 @@ namespace Takuzu.Android
 {
     /// <summary>
     /// Options screen shown inside MainActivity. It changes the shared navigation bar while visible
-    /// and restores it in OnStop.
+    /// and restores it in OnDestroyView.
     /// </summary>
     public class OptionsFragment : Fragment
     {
@@ -43,7 +43,7 @@ namespace Takuzu.Android
             base.OnActivityCreated(savedInstanceState);
 
             // On tablets, rotation is locked while options are open and set back to User in
-            // OnStop.
+            // OnDestroyView.
             if (((MainActivity)Activity).isTablet)
             {
                 ((MainActivity)Activity).RequestedOrientation = ScreenOrientation.Locked;
@@ -51,7 +51,7 @@ namespace Takuzu.Android
 
             ((MainActivity)Activity).optionButton.Visibility = ViewStates.Invisible;
             ((MainActivity)Activity).okButton.Visibility = ViewStates.Visible;
-            // The current title and back-button visibility are saved so OnStop can put them back
+            // The current title and back-button visibility are saved so OnDestroyView can put them back
             // exactly.
             titleSave = ((MainActivity)Activity).titleNavBar.Text;
             ((MainActivity)Activity).titleNavBar.Text = this.Resources.GetString(Resource.String.optionsTitle);
@@ -164,9 +164,9 @@ namespace Takuzu.Android
             };
         }
 
-        public override void OnStop()
+        public override void OnDestroyView()
         {
-            base.OnStop();
+            base.OnDestroyView();
             ((MainActivity)Activity).okButton.Visibility = ViewStates.Invisible;
             ((MainActivity)Activity).optionButton.Visibility = ViewStates.Visible;
             ((MainActivity)Activity).titleNavBar.Text = titleSave;

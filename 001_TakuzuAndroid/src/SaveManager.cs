@@ -37,7 +37,9 @@ namespace Takuzu.Android
                 prefsEditor.PutString("GAME" + i + "GAME", grid.CurentGame.ToString());
                 prefsEditor.PutString("GAME" + i + "TIME", grid.Time.ToString());
             }
-            // One commit writes all games together.
+            // The slot after the last one is cleared, so games from an earlier, longer save end
+            // the list there. One commit writes all games together.
+            prefsEditor.Remove("GAME" + count);
             prefsEditor.Commit();
         }
 

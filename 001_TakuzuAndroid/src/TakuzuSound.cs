@@ -16,7 +16,7 @@ namespace Takuzu.Android
             // Pool size equals the number of resources, so each loaded sound can have its own
             // stream and all of them can play at the same time.
             soundPool = new SoundPool(resourceIDs.Count, Stream.Music, 0);
-            soundIDs = resourceIDs.ToDictionary(rid => rid, rid => soundPool.Load(context.Resources.OpenRawResourceFd(rid), 1));
+            soundIDs = resourceIDs.ToDictionary(rid => rid, rid => { using (var afd = context.Resources.OpenRawResourceFd(rid)) return soundPool.Load(afd, 1); });
         }
 
         public void PlaySound(int resourceID)

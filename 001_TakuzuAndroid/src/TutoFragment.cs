@@ -109,8 +109,8 @@ namespace Takuzu.Android
             ((MainActivity)this.Activity).optionButton.Visibility = ViewStates.Invisible;
             ((MainActivity)this.Activity).okButton.Visibility = ViewStates.Visible;
 
-            // The title, back button state and back text are saved here and put back in OnStop, so
-            // the shared navigation bar looks as it did before the tutorial.
+            // The title, back button state and back text are saved here and put back in
+            // OnDestroyView, so the shared navigation bar looks as it did before the tutorial.
             this.titleSave = ((MainActivity)this.Activity).titleNavBar.Text;
             ((MainActivity)this.Activity).titleNavBar.Text = this.Resources.GetString(Resource.String.tutorialTitle);
 
@@ -433,7 +433,7 @@ namespace Takuzu.Android
         /// </summary>
         private void validateModification(System.Object source, ElapsedEventArgs e)
         {
-            this.aTimer.Enabled = false;
+            ((System.Timers.Timer)source).Enabled = false;
             this.full = this.tutoGame.CurentGame.IsFull;
             validator.Validate(this.tutoGame.CurentGame);
             this.errorList = validator.Errors.ToList();
@@ -614,9 +614,9 @@ namespace Takuzu.Android
         /// <summary>
         /// Puts back the navigation bar state that was saved in OnActivityCreated.
         /// </summary>
-        public override void OnStop()
+        public override void OnDestroyView()
         {
-            base.OnStop();
+            base.OnDestroyView();
 
             ((MainActivity)this.Activity).okButton.Visibility = ViewStates.Invisible;
             ((MainActivity)this.Activity).optionButton.Visibility = ViewStates.Visible;
@@ -629,6 +629,16 @@ namespace Takuzu.Android
         public override void OnPause()
         {
             base.OnPause();
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            // A pending check is dropped once the tutorial is left.
+            if (this.aTimer != null)
+            {
+                this.aTimer.Enabled = false;
+            }
         }
     }
 }

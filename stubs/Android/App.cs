@@ -321,6 +321,7 @@ namespace Android.App
 		public virtual void OnResume() { }
 		public virtual void OnPause() { }
 		public virtual void OnStop() { }
+		public virtual void OnDestroyView() { }
 		public virtual void OnDestroy() { }
 		public void StartActivity(Intent intent) { Activity.StartActivity(intent); }
 	}
@@ -338,7 +339,7 @@ namespace Android.App
 		public T FindFragmentById<T>(int id) where T : Fragment { return Device.Run(() => shown.TryGetValue(id, out var f) ? f as T : null); }
 		public void PopBackStack() { Device.Post(Pop); }
 
-		/// <summary>The old fragment is paused and stopped (and destroyed unless kept on the back stack), then the new one is made and shown.</summary>
+		/// <summary>The old fragment is paused, stopped and loses its view (and is destroyed unless kept on the back stack), then the new one is made and shown.</summary>
 		internal void Replace(int containerId, Fragment fragment, bool keep)
 		{
 			shown.TryGetValue(containerId, out var old);
@@ -359,6 +360,7 @@ namespace Android.App
 		{
 			fragment.OnPause();
 			fragment.OnStop();
+			fragment.OnDestroyView();
 			activity.Resumed(fragment, false);
 			if (destroy) fragment.OnDestroy();
 			((ViewGroup)activity.FindViewById<View>(containerId)).RemoveView(fragment.View);

@@ -227,6 +227,13 @@ namespace Android.StandIn
 			});
 		}
 
+		/// <summary>Leaves the app for the home screen and comes back to it: OnPause, OnStop, then OnStart, OnResume.</summary>
+		public static void Home()
+		{
+			Quit();
+			Run(() => { Top?.PerformStart(); Top?.PerformResume(); });
+		}
+
 		/// <summary>The views a tap reaches, in the order Screen numbers them.</summary>
 		static List<View> Tappable()
 		{

@@ -102,10 +102,11 @@ namespace Android.Content.Res
 		internal static readonly AssetManager Instance = new AssetManager();
 	}
 
-	public class AssetFileDescriptor
+	public class AssetFileDescriptor : IDisposable
 	{
 		internal readonly string File;
 		internal AssetFileDescriptor(string file) { using (System.IO.File.OpenRead(file)) { } File = file; }
+		public void Dispose() { }
 	}
 
 	public class TypedArray
