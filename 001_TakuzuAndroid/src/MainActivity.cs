@@ -123,7 +123,8 @@ namespace Takuzu.Android {
 				}
 			}
 			// Set after the connect check so that a later re-creation from a saved state
-			// (rotation) does not start a second sign-in; a client that was connected connects again.
+			// (rotation) does not start a second sign-in; a client that was connected connects
+			// again.
 			screenChanged = true;
 			// A saved position of -1 means no game was open; otherwise the game is reopened only
 			// if it still exists in ListGame.

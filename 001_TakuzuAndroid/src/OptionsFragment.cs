@@ -51,8 +51,8 @@ namespace Takuzu.Android
 
             ((MainActivity)Activity).optionButton.Visibility = ViewStates.Invisible;
             ((MainActivity)Activity).okButton.Visibility = ViewStates.Visible;
-            // The current title and back-button visibility are saved so OnDestroyView can put them back
-            // exactly.
+            // The current title and back-button visibility are saved so OnDestroyView can put them
+            // back exactly.
             titleSave = ((MainActivity)Activity).titleNavBar.Text;
             ((MainActivity)Activity).titleNavBar.Text = this.Resources.GetString(Resource.String.optionsTitle);
             saveViewStates = ((MainActivity)Activity).backButton.Visibility;
